@@ -4,6 +4,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Umbraco.Cms.Core.Composing;
 using Umbraco.Cms.Core.DependencyInjection;
 using Umbraco.Cms.Web.Common.ApplicationBuilder;
+using Umbraco.Cms.Web.Common.Routing;
 using DormeTix.Core;
 using DormeTix.TextFiles.Controllers;
 
@@ -14,6 +15,9 @@ namespace DormeTix.TextFiles.Composers
     {
         public void Compose(IUmbracoBuilder builder)
         {
+            // A path with a file extension gets no UmbracoContext unless it is marked as a page request.
+            builder.Services.Configure<UmbracoRequestOptions>(options =>
+                options.HandleAsServerSideRequest = request => request.Path.Value?.EndsWith(".txt") == true);
             builder.Services.Configure<UmbracoPipelineOptions>(options =>
             {
                 options.AddFilter(new UmbracoPipelineFilter(nameof(TextFilesController))

@@ -1,0 +1,6 @@
+namespace DormeTix.Core.Services
+{
+    public class DormeTixCacheService : IDormeTixCacheService
+    {
+    }
+}

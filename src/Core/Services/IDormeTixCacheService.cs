@@ -1,0 +1,6 @@
+namespace DormeTix.Core.Services
+{
+    public interface IDormeTixCacheService
+    {
+    }
+}
