@@ -55,10 +55,10 @@ namespace DormeTix.TextFiles.Controllers
                 return null;
             // Only the first "textFiles" folder under settings is searched; files in any other
             // folder of that type are never served.
-            var textFilesFolders = rootFolders.FirstOrDefault(item => item.ContentType.Alias == "textFiles");
-            if (textFilesFolders == null)
+            var textFilesFolder = rootFolders.FirstOrDefault(item => item.ContentType.Alias == "textFiles");
+            if (textFilesFolder == null)
                 return null;
-            var textFiles = textFilesFolders.Children();
+            var textFiles = textFilesFolder.Children();
             if (textFiles == null)
                 return null;
             // The slug is the whole requested path including ".txt", so a file is found only when
