@@ -64,8 +64,7 @@ namespace DormeTix.TextFiles.Controllers
             // The slug is the whole requested path including ".txt", so a file is found only when
             // its content node name matches exactly, for example "humans.txt"; the comparison is
             // case-sensitive.
-            var file = textFiles.FirstOrDefault(x => x.Name == slug);
-            return file;
+            return textFiles.FirstOrDefault(x => x.Name == slug);
         }
 
         [HttpGet]
