@@ -21,6 +21,8 @@ namespace DormeTix.TextFiles.Tests
         protected override void ConfigureWebHost(IWebHostBuilder builder)
         {
             builder.UseSetting("ConnectionStrings:umbracoDbDSN", $"Data Source={_database};Cache=Shared;Foreign Keys=True;Pooling=True");
+            // Without a key Umbraco would write a new imaging secret into the site's appsettings.json.
+            builder.UseSetting("Umbraco:CMS:Imaging:HMACSecretKey", Convert.ToBase64String(Guid.NewGuid().ToByteArray()));
         }
 
         public async Task InitializeAsync()
